@@ -20,6 +20,13 @@ namespace mcp2210_dll_m
             return Module1.Mcp2210_GetConnectedDevCount(vid, pid);
         }
 
+        public unsafe static IntPtr M_Mcp2210_OpenByIndex(ushort vid, ushort pid, uint index)
+        {
+            void* handle = Module1.Mcp2210_OpenByIndex(vid, pid, index);
+            M_gLastError = Module1.Mcp2210_GetLastError();
+            return new IntPtr(handle);
+        }
+
         public unsafe static int M_Mcp2210_Close(IntPtr handle)
         {
             return Module1.Mcp2210_Close(handle.ToPointer());

@@ -5,6 +5,8 @@ namespace mcp2210_dll_m
     internal static unsafe class Module1
     {
         [DllImport("mcp2210_dll_um")] internal static extern int Mcp2210_GetConnectedDevCount(ushort vid, ushort pid);
+        [DllImport("mcp2210_dll_um")] internal static extern void* Mcp2210_OpenByIndex(ushort vid, ushort pid, uint index);
+        [DllImport("mcp2210_dll_um")] internal static extern int Mcp2210_GetLastError();
         [DllImport("mcp2210_dll_um")] internal static extern int Mcp2210_Close(void* handle);
         [DllImport("mcp2210_dll_um")] internal static extern int Mcp2210_Reset(void* handle);
         [DllImport("mcp2210_dll_um")] internal static extern int Mcp2210_SetUsbKeyParams(void* handle, ushort vid, ushort pid, byte pwrSrc, byte rmtWkup, ushort currentLd);

@@ -60,12 +60,38 @@ static int passwdCheck(Chip *c, const char *s)
     return res ? res : c->access == 0x80 ? -350 : c->access == 0x40 && strcmp(s, c->passwd) ? -351 : 0;
 }
 
+/* the index-th chip (from 0) that enumerates with vid/pid, or NULL; *n counts those seen */
+static Chip *find(unsigned short vid, unsigned short pid, unsigned int index, unsigned int *n)
+{
+    load();
+    *n = 0;
+    for (int i = 0; i < count; i++)
+        if (chips[i].vid == vid && chips[i].pid == pid && (*n)++ == index) return &chips[i];
+    return NULL;
+}
+
 int Mcp2210_GetConnectedDevCount(unsigned short vid, unsigned short pid)
 {
-    int n = 0;
-    load();
-    for (int i = 0; i < count; i++) n += chips[i].vid == vid && chips[i].pid == pid;
-    return n;
+    unsigned int n;
+    find(vid, pid, (unsigned int)-1, &n);
+    return (int)n;
+}
+
+static int lastError;
+
+void *Mcp2210_OpenByIndex(unsigned short vid, unsigned short pid, unsigned int index)
+{
+    unsigned int n;
+    Chip *c = find(vid, pid, index, &n);
+    lastError = !c ? (n ? -101 : -103) : c->open ? -106 : 0;
+    if (lastError) return NULL;
+    c->open = 1;
+    return c;
+}
+
+int Mcp2210_GetLastError(void)
+{
+    return lastError;
 }
 
 int Mcp2210_Close(void *handle)
