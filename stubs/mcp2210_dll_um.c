@@ -34,7 +34,6 @@ static void load(void)
 /* the chip of an open handle, or NULL */
 static Chip *chip(void *handle)
 {
-    load();
     for (int i = 0; i < count; i++)
         if (handle == &chips[i] && chips[i].open) return &chips[i];
     return NULL;
