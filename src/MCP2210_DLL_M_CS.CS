@@ -17,45 +17,45 @@ namespace mcp2210_dll_m
 
         public static int M_Mcp2210_GetConnectedDevCount(ushort vid, ushort pid)
         {
-            return Module1.Mcp2210_GetConnectedDevCount(vid, pid);
+            return NativeMethods.Mcp2210_GetConnectedDevCount(vid, pid);
         }
 
         public unsafe static IntPtr M_Mcp2210_OpenByIndex(ushort vid, ushort pid, uint index)
         {
-            void* handle = Module1.Mcp2210_OpenByIndex(vid, pid, index);
-            M_gLastError = Module1.Mcp2210_GetLastError();
+            void* handle = NativeMethods.Mcp2210_OpenByIndex(vid, pid, index);
+            M_gLastError = NativeMethods.Mcp2210_GetLastError();
             return new IntPtr(handle);
         }
 
         public unsafe static int M_Mcp2210_Close(IntPtr handle)
         {
-            return Module1.Mcp2210_Close(handle.ToPointer());
+            return NativeMethods.Mcp2210_Close(handle.ToPointer());
         }
 
         public unsafe static int M_Mcp2210_Reset(IntPtr handle)
         {
-            return Module1.Mcp2210_Reset(handle.ToPointer());
+            return NativeMethods.Mcp2210_Reset(handle.ToPointer());
         }
 
         public unsafe static int M_Mcp2210_SetUsbKeyParams(IntPtr handle, ushort vid, ushort pid, 
             byte pwrSrc, byte rmtWkup, ushort currentLd)
         {
-            return Module1.Mcp2210_SetUsbKeyParams(handle.ToPointer(), vid, pid, pwrSrc, rmtWkup, currentLd);
+            return NativeMethods.Mcp2210_SetUsbKeyParams(handle.ToPointer(), vid, pid, pwrSrc, rmtWkup, currentLd);
         }
 
         public unsafe static int M_Mcp2210_SetGpioPinDir(IntPtr handle, uint gpioDir)
         {
-            return Module1.Mcp2210_SetGpioPinDir(handle.ToPointer(), gpioDir);
+            return NativeMethods.Mcp2210_SetGpioPinDir(handle.ToPointer(), gpioDir);
         }
 
         public unsafe static int M_Mcp2210_RequestSpiBusRel(IntPtr handle, byte ackPinVal)
         {
-            return Module1.Mcp2210_RequestSpiBusRel(handle.ToPointer(), ackPinVal);
+            return NativeMethods.Mcp2210_RequestSpiBusRel(handle.ToPointer(), ackPinVal);
         }
 
         public unsafe static int M_Mcp2210_WriteEEProm(IntPtr handle, byte address, byte content)
         {
-            return Module1.Mcp2210_WriteEEProm(handle.ToPointer(), address, content);
+            return NativeMethods.Mcp2210_WriteEEProm(handle.ToPointer(), address, content);
         }
 
         public unsafe static int M_Mcp2210_EnterPassword(IntPtr handle, string passwd)
@@ -74,7 +74,7 @@ namespace mcp2210_dll_m
             int res = M_E_ERR_MALLOC;
             if (allocated)
             {
-                res = Module1.Mcp2210_EnterPassword(handle.ToPointer(), pPasswd);
+                res = NativeMethods.Mcp2210_EnterPassword(handle.ToPointer(), pPasswd);
             }
             IntPtr pD = new IntPtr(pPasswd);
             Marshal.FreeHGlobal( pD );
@@ -102,7 +102,7 @@ namespace mcp2210_dll_m
             int res = M_E_ERR_MALLOC;
             if (allocated)
             {
-                res = Module1.Mcp2210_SetAccessControl(handle.ToPointer(), accessConfig, pCurrentPasswd, pNewPasswd);
+                res = NativeMethods.Mcp2210_SetAccessControl(handle.ToPointer(), accessConfig, pCurrentPasswd, pNewPasswd);
             }
             IntPtr pD2 = new IntPtr(pCurrentPasswd);
             Marshal.FreeHGlobal( pD2 );
@@ -113,7 +113,7 @@ namespace mcp2210_dll_m
 
         public unsafe static int M_Mcp2210_SetPermanentLock(IntPtr handle)
         {
-            return Module1.Mcp2210_SetPermanentLock(handle.ToPointer());
+            return NativeMethods.Mcp2210_SetPermanentLock(handle.ToPointer());
         }
 
 

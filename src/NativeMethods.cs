@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace mcp2210_dll_m
 {
-    internal static unsafe class Module1
+    internal static unsafe class NativeMethods
     {
         [DllImport("mcp2210_dll_um")] internal static extern int Mcp2210_GetConnectedDevCount(ushort vid, ushort pid);
         [DllImport("mcp2210_dll_um")] internal static extern void* Mcp2210_OpenByIndex(ushort vid, ushort pid, uint index);
