@@ -64,8 +64,7 @@ namespace mcp2210_dll_m
             bool allocated = true;
             try
             {
-                IntPtr pT = Marshal.StringToHGlobalAnsi(passwd);
-                pPasswd = (sbyte*)pT.ToPointer();
+                pPasswd = (sbyte*)Marshal.StringToHGlobalAnsi(passwd).ToPointer();
             }
             catch(OutOfMemoryException)
             {
@@ -76,8 +75,7 @@ namespace mcp2210_dll_m
             {
                 res = NativeMethods.Mcp2210_EnterPassword(handle.ToPointer(), pPasswd);
             }
-            IntPtr pD = new IntPtr(pPasswd);
-            Marshal.FreeHGlobal( pD );
+            Marshal.FreeHGlobal(new IntPtr(pPasswd));
             return res;
         }
 
@@ -89,10 +87,8 @@ namespace mcp2210_dll_m
             bool allocated = true;
             try
             {
-                IntPtr pT = Marshal.StringToHGlobalAnsi(currentPasswd);
-                pCurrentPasswd = (sbyte*)pT.ToPointer();
-                IntPtr pD = Marshal.StringToHGlobalAnsi(newPasswd);
-                pNewPasswd = (sbyte*)pD.ToPointer();
+                pCurrentPasswd = (sbyte*)Marshal.StringToHGlobalAnsi(currentPasswd).ToPointer();
+                pNewPasswd = (sbyte*)Marshal.StringToHGlobalAnsi(newPasswd).ToPointer();
             }
             catch (OutOfMemoryException)
             {
@@ -104,10 +100,8 @@ namespace mcp2210_dll_m
             {
                 res = NativeMethods.Mcp2210_SetAccessControl(handle.ToPointer(), accessConfig, pCurrentPasswd, pNewPasswd);
             }
-            IntPtr pD2 = new IntPtr(pCurrentPasswd);
-            Marshal.FreeHGlobal( pD2 );
-            IntPtr pT2 = new IntPtr(pNewPasswd);
-            Marshal.FreeHGlobal(pT2);
+            Marshal.FreeHGlobal(new IntPtr(pCurrentPasswd));
+            Marshal.FreeHGlobal(new IntPtr(pNewPasswd));
             return res;
         }
 
