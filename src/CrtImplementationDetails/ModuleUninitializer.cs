@@ -61,11 +61,7 @@ namespace CrtImplementationDetails
 				}
 				finally
 				{
-					IDisposable d;
-					if ((d = (enumerator as IDisposable))!=null)
-					{
-						d.Dispose();
-					}
+					(enumerator as IDisposable)?.Dispose();
 				}
 			}
 			finally
