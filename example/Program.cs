@@ -19,7 +19,7 @@ class Program
         Print("M_Mcp2210_SetGpioPinDir", MCP2210.M_Mcp2210_SetGpioPinDir(handle, 0x1FF));
         Print("M_Mcp2210_RequestSpiBusRel", MCP2210.M_Mcp2210_RequestSpiBusRel(handle, 0));
         Print("M_Mcp2210_WriteEEProm", MCP2210.M_Mcp2210_WriteEEProm(handle, 0x00, 0x5A));
-        Print("M_Mcp2210_SetAccessControl", MCP2210.M_Mcp2210_SetAccessControl(handle, 0x40, "", "passwd"));
+        Print("M_Mcp2210_SetAccessControl", MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PROTECTED, "", "passwd"));
         Print("M_Mcp2210_EnterPassword", MCP2210.M_Mcp2210_EnterPassword(handle, "passwd"));
         Print("M_Mcp2210_SetPermanentLock", MCP2210.M_Mcp2210_SetPermanentLock(handle));
         Print("M_Mcp2210_Reset", MCP2210.M_Mcp2210_Reset(handle));

@@ -92,7 +92,7 @@ public class MCP2210Tests
         IntPtr handle = Open(0x0006);
         Assert.Equal(MCP2210.M_E_ERR_NULL, MCP2210.M_Mcp2210_EnterPassword(handle, null));
         Assert.Equal(MCP2210.M_E_ERR_INVALID_PARAMETER, MCP2210.M_Mcp2210_EnterPassword(handle, "123456789"));
-        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x40, "", "secret"));
+        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PROTECTED, "", "secret"));
         Assert.Equal(MCP2210.M_E_ERR_WRONG_PASSWD, MCP2210.M_Mcp2210_EnterPassword(handle, "wrong"));
         Assert.Equal(MCP2210.M_E_ERR_NVRAM_PROTECTED, MCP2210.M_Mcp2210_SetUsbKeyParams(handle, 0x04D8, 0x0006, 0x80, 0, 100));
         Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_EnterPassword(handle, "secret"));
@@ -107,14 +107,14 @@ public class MCP2210Tests
     public void AccessControlProtectsChangesAndRemovesThePassword()
     {
         IntPtr handle = Open(0x0007);
-        Assert.Equal(MCP2210.M_E_ERR_PASSWD_CHANGE, MCP2210.M_Mcp2210_SetAccessControl(handle, 0xA5, "", "new"));
+        Assert.Equal(MCP2210.M_E_ERR_PASSWD_CHANGE, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PASSWD_CHANGE, "", "new"));
         Assert.Equal(MCP2210.M_E_ERR_INVALID_PARAMETER, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x12, "", "new"));
-        Assert.Equal(MCP2210.M_E_ERR_NULL, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x40, null, "new"));
-        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x40, "", "first"));
-        Assert.Equal(MCP2210.M_E_ERR_WRONG_PASSWD, MCP2210.M_Mcp2210_SetAccessControl(handle, 0xA5, "wrong", "second"));
-        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, 0xA5, "first", "second"));
+        Assert.Equal(MCP2210.M_E_ERR_NULL, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PROTECTED, null, "new"));
+        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PROTECTED, "", "first"));
+        Assert.Equal(MCP2210.M_E_ERR_WRONG_PASSWD, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PASSWD_CHANGE, "wrong", "second"));
+        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PASSWD_CHANGE, "first", "second"));
         Assert.Equal(MCP2210.M_E_ERR_WRONG_PASSWD, MCP2210.M_Mcp2210_EnterPassword(handle, "first"));
-        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x00, "second", ""));
+        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_NO_PROTECTION, "second", ""));
         Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetUsbKeyParams(handle, 0x04D8, 0x0007, 0x80, 0, 100));
         MCP2210.M_Mcp2210_Close(handle);
     }
@@ -123,12 +123,12 @@ public class MCP2210Tests
     public void PermanentLockNeedsThePasswordAndStopsNvramWrites()
     {
         IntPtr handle = Open(0x0008);
-        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x40, "", "lock"));
+        Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_PROTECTED, "", "lock"));
         Assert.Equal(MCP2210.M_E_ERR_NVRAM_PROTECTED, MCP2210.M_Mcp2210_SetPermanentLock(handle));
         Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_EnterPassword(handle, "lock"));
         Assert.Equal(MCP2210.M_E_SUCCESS, MCP2210.M_Mcp2210_SetPermanentLock(handle));
         Assert.Equal(MCP2210.M_E_ERR_NVRAM_LOCKED, MCP2210.M_Mcp2210_SetUsbKeyParams(handle, 0x04D8, 0x0008, 0x80, 0, 100));
-        Assert.Equal(MCP2210.M_E_ERR_NVRAM_LOCKED, MCP2210.M_Mcp2210_SetAccessControl(handle, 0x00, "lock", ""));
+        Assert.Equal(MCP2210.M_E_ERR_NVRAM_LOCKED, MCP2210.M_Mcp2210_SetAccessControl(handle, (byte)MCP2210.M_MCP2210_NVRAM_NO_PROTECTION, "lock", ""));
         Assert.Equal(MCP2210.M_E_ERR_NVRAM_LOCKED, MCP2210.M_Mcp2210_EnterPassword(handle, "lock"));
         Assert.Equal(MCP2210.M_E_ERR_NVRAM_LOCKED, MCP2210.M_Mcp2210_SetPermanentLock(handle));
         MCP2210.M_Mcp2210_Close(handle);
